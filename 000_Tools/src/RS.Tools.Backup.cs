@@ -1,0 +1,83 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using SOLRATIA.Tools;
+using SOLRATIA.Tools.Data;
+
+namespace RS.Tools.Backup
+{
+    public class BackupGlobalDef
+    {
+        public TimeSpan Delay { get; set; }
+    }
+
+    public class BackupMgr
+    {
+        public static IniFile DefIni { get; set; } = new IniFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Backup.ini"));
+        public static string InfoDir => Dir(DefIni.Get("Global", "InfoDir"));
+        public static string BackupDir => Dir(DefIni.Get("Global", "BackupDir"));
+        public static string ToolsDir => Dir(DefIni.Get("Global", "ToolsDir"));
+        public BackupGlobalDef GlobalDef { get; } = new BackupGlobalDef { Delay = TimeSpan.FromDays(double.Parse(DefIni.Get("Global", "Days", "7"), CultureInfo.InvariantCulture)) };
+
+        static string Dir(string path) => path == "" ? null : path.Contains("://") ? path : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
+
+        public void Exec()
+        {
+            foreach (var name in DefIni.Sections.Keys.Where(s => !s.Equals("Global", StringComparison.OrdinalIgnoreCase)))
+            {
+                var para = new BackupPara { Src = Dir(DefIni.Get(name, "Src")), Dest = Dir(DefIni.Get(name, "Dest")) ?? BackupDir };
+                para.CreateJob(DefIni.Get(name, "Setting")).Exec(false);
+            }
+        }
+
+        public static BackupPara CreateParaFromFiles(string[] files) => new BackupPara { Src = files[0], Dest = files.Length > 1 ? files[1] : BackupDir };
+    }
+
+    public class BackupPara
+    {
+        public string Src { get; set; }
+        public string Dest { get; set; }
+
+        public BackupJob CreateJob(string settingName) => new BackupJob { Src = Src, Dest = Dest, Setting = settingName };
+    }
+
+    public class BackupJob : BackupPara
+    {
+        public string Setting { get; set; }
+
+        public void Exec(bool throwError)
+        {
+            try
+            {
+                if (!Src.Contains("://") && !File.Exists(Src) && !Directory.Exists(Src)) throw new FileNotFoundException("Quelle nicht gefunden: " + Src);
+                var name = Path.GetFileName(Src.TrimEnd('/', '\\', ':'));
+                var dest = Setting == "Backup" ? Path.Combine(Dest, name + "_" + DateTime.Now.ToString("yyyyMMdd")) : Dest;
+                if (Setting == "Backup") Directory.CreateDirectory(dest);
+                if (Directory.Exists(dest) && !Directory.Exists(Src)) dest = Path.Combine(dest, name);
+                if (Src.Contains("://")) new WebClient().DownloadFile(Src, dest);
+                else if (Dest.Contains("://")) new WebClient().UploadFile(Dest, Src);
+                else if (Directory.Exists(Src)) CopyDir(Src, dest);
+                else
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(dest)));
+                    File.Copy(Src, dest, true);
+                }
+                LoggerX.Write("Kopiert: {0} -> {1}".FormatWith(Src, dest));
+            }
+            catch (Exception ex) when (!throwError)
+            {
+                LoggerX.Write(ex.MessageX(true, false), TraceEventType.Error);
+            }
+        }
+
+        static void CopyDir(string src, string dest)
+        {
+            Directory.CreateDirectory(dest);
+            foreach (var f in Directory.GetFiles(src)) File.Copy(f, Path.Combine(dest, Path.GetFileName(f)), true);
+            foreach (var d in Directory.GetDirectories(src)) CopyDir(d, Path.Combine(dest, Path.GetFileName(d)));
+        }
+    }
+}
