@@ -52,14 +52,15 @@ namespace RS.Tools.Backup
         {
             try
             {
-                if (!Src.Contains("://") && !File.Exists(Src) && !Directory.Exists(Src)) throw new FileNotFoundException("Quelle nicht gefunden: " + Src);
+                bool isUrl = Src.Contains("://"), isDir = Directory.Exists(Src);
+                if (!isUrl && !isDir && !File.Exists(Src)) throw new FileNotFoundException("Quelle nicht gefunden: " + Src);
                 var name = Path.GetFileName(Src.TrimEnd('/', '\\', ':'));
-                var dest = Setting == "Backup" ? Path.Combine(Dest, name + "_" + DateTime.Now.ToString("yyyyMMdd")) : Dest;
-                if (Setting == "Backup") Directory.CreateDirectory(dest);
-                if (Directory.Exists(dest) && !Directory.Exists(Src)) dest = Path.Combine(dest, name);
-                if (Src.Contains("://")) new WebClient().DownloadFile(Src, dest);
+                var dest = Dest;
+                if (Setting == "Backup") Directory.CreateDirectory(dest = Path.Combine(Dest, name + "_" + DateTime.Now.ToString("yyyyMMdd")));
+                if (Directory.Exists(dest) && !isDir) dest = Path.Combine(dest, name);
+                if (isUrl) new WebClient().DownloadFile(Src, dest);
                 else if (Dest.Contains("://")) new WebClient().UploadFile(Dest, Src);
-                else if (Directory.Exists(Src)) CopyDir(Src, dest);
+                else if (isDir) CopyDir(Src, dest);
                 else
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(dest)));

@@ -29,7 +29,7 @@ namespace RS.Tools
 
     public static class PrgMgr
     {
-        static string PrgDir => AppDomain.CurrentDomain.BaseDirectory;
+        internal static string PrgDir => AppDomain.CurrentDomain.BaseDirectory;
 
         public static FileInfo[] Programs(string dir) =>
             new DirectoryInfo(dir).GetFiles().Where(f => new[] { ".exe", ".dll" }.Contains(f.Extension.ToLowerInvariant())).ToArray();
@@ -61,7 +61,7 @@ namespace RS.Tools
         {
             PcName = pcName;
             UpdArr = load ? PrgMgr.Tools(false).Select(f => f.Name).ToArray() : new string[0];
-            Prgs = withPrgs ? PrgMgr.Programs(AppDomain.CurrentDomain.BaseDirectory)
+            Prgs = withPrgs ? PrgMgr.Programs(PrgMgr.PrgDir)
                 .Select(f => "{0} {1} {2:yyyy-MM-dd HH:mm}".FormatWith(f.Name, f.FullName.ToVersionInfo().FileVersion, f.LastWriteTime)).ToArray() : new string[0];
         }
 
