@@ -16,9 +16,9 @@ plugins() { rm WinCmd.log; r /ListPlugins /Verbose && grep -q "^Verbose: RS.Tool
     && r /ListPlugins && ! grep -qE "RS.Tools.dll|Programmlauf" o && [ $(grep -c -- "--- WinCmd 1.0.0.0 ---" WinCmd.log) = 2 ]; }
 copy() { echo hi >a.txt; mkdir -p d/s; echo x >d/s/f; r a.txt out/b.txt && r d out/d && r file://$T/a.txt out/u.txt \
     && cmp a.txt out/b.txt && cmp d/s/f out/d/s/f && cmp a.txt out/u.txt && ! r no.txt out/n.txt && [ $c = 1 ] && grep -q "Quelle nicht gefunden: no.txt" o; }
-backup() { r /Backup d bk && cmp d/s/f bk/d_$D/s/f && r /Backup a.txt && cmp a.txt Backup/a.txt_$D/a.txt; }
+backup() { r /Backup d bk && cmp d/s/f bk/d_$D/s/f && r /Backup a.txt && cmp a.txt Backup/a.txt_$D/a.txt && r /Backup a.txt /DIR=bd && cmp a.txt bd/a.txt_$D/a.txt; }
 defini() { printf '[Global]\nDays=1\n[A]\nSrc=no\n[B]\nSrc=a.txt\nDest=j\n' >def.ini; r /Backup def.ini && grep -q "Quelle nicht gefunden: $T/no" o && cmp a.txt j; }
-cleanup() { mkdir -p tmp/s; touch -d '-40 hours' tmp/s/old; touch -d '-32 hours' tmp/new; TMPDIR=tmp r /Cleanup def.ini && [ ! -e tmp/s/old ] && [ -e tmp/new ]; }
+cleanup() { mkdir -p tmp/s; touch -d '-40 hours' tmp/s/old; touch -d '-32 hours' tmp/new; TMPDIR=tmp r /Cleanup def.ini && [ ! -e tmp/s/old ] && [ -e tmp/new ] && TMPDIR=tmp r /Cleanup /Days=0 && [ ! -e tmp/new ]; }
 info() { rm -r Backup; mkdir tools; cp WinCmd.exe tools; touch -d '-1 day' tools/WinCmd.exe; echo x >tools/Neu.exe; sed -i 's/^ToolsDir=/&tools/' Backup.ini
     r /Info /Show && [ $(grep -c "^- Neu.exe" o) = 2 ] && grep -q "^Rechner: *$P" o && ! grep -q "^- WinCmd" o && grep -qx Neu.exe Info/$P.upd && grep -qx -- "- Neu.exe" Info/$P.txt \
     && mkdir Backup && r /Info /NoLoad && grep -q "Alle Programme aktuell!" Backup/$P.txt; }

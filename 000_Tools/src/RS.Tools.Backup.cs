@@ -18,9 +18,11 @@ namespace RS.Tools.Backup
     {
         public static IniFile DefIni { get; set; } = new IniFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Backup.ini"));
         public static string InfoDir => Dir(DefIni.Get("Global", "InfoDir"));
-        public static string BackupDir => Dir(DefIni.Get("Global", "BackupDir"));
+        static string backupDir, days;
+        public static string BackupDir { get => backupDir ?? Dir(DefIni.Get("Global", "BackupDir")); set => backupDir = value; }
+        public static string Days { get => days ?? DefIni.Get("Global", "Days", "7"); set => days = value; }
         public static string ToolsDir => Dir(DefIni.Get("Global", "ToolsDir"));
-        public BackupGlobalDef GlobalDef { get; } = new BackupGlobalDef { Delay = TimeSpan.FromDays(double.Parse(DefIni.Get("Global", "Days", "7"), CultureInfo.InvariantCulture)) };
+        public BackupGlobalDef GlobalDef { get; } = new BackupGlobalDef { Delay = TimeSpan.FromDays(double.Parse(Days, CultureInfo.InvariantCulture)) };
 
         static string Dir(string path) => path == "" ? null : path.Contains("://") ? path : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
 

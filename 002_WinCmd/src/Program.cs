@@ -43,7 +43,7 @@ namespace WinCmd
                 {
                     // Each switch matches by prefix, case-insensitive, and the first matching
                     // branch wins: "/no..." must be tested before any option starting with "/n",
-                    // and "/Days=7" or "/DIR=<dir>" fall to the else branch and throw as unknown.
+                    // and "/MaxDays=30" falls to the else branch and throws as unknown.
                     if (s.StartsWithIC("/i")) infoRequest = true;
                     else if (s.StartsWithIC("/no")) infoLoad = false;
                     else if (s.StartsWithIC("/s")) infoShow = true;
@@ -54,6 +54,8 @@ namespace WinCmd
                     else if (s.StartsWithIC("/l")) showPlugins = true;
                     else if (s.StartsWithIC("/v")) EnvironmentX.ExtMode = true;
                     else if (s.StartsWithIC("/a")) showAbout = true;
+                    else if (s.StartsWithIC("/DIR=")) BackupMgr.BackupDir = s.Substring(5);
+                    else if (s.StartsWithIC("/Days=")) BackupMgr.Days = s.Substring(6);
                     else if (s.StartsWithIC("/h") || s.StartsWithIC("/?")) showHelp = true;
                     else
                     {
