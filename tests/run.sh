@@ -3,7 +3,7 @@
 set -f
 cd "$(dirname "$0")/.."
 export PATH=$PWD/stubs:$PATH T=$(mktemp -d)
-dotnet build 002_WinCmd >$T.log && dotnet build 001_WinCheck >>$T.log || { cat $T.log; echo "0 passed, 1 failed"; exit 1; }
+dotnet build WinCmd >$T.log && dotnet build WinCheck >>$T.log || { cat $T.log; echo "0 passed, 1 failed"; exit 1; }
 cp -r bin/. $T && cd $T
 P=$(uname -n) D=$(date +%Y%m%d) pass=0 fail=0
 r() { mono WinCmd.exe "$@" </dev/null >o 2>&1; c=$?; return $c; }
